@@ -90,6 +90,7 @@ namespace KNmDhodoBD.Tests
                 Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
                 Assert.Equal(0, datos);
                 Assert.NotEmpty(error);
+                // Dispose stops the server, so it must be running again.
                 servidor.Iniciar();
             }
         }

@@ -82,17 +82,16 @@ namespace KNmDhodoBD.Tests
         }
 
         /// <summary>
-        /// Waits up to ten seconds for a printed line that contains the text, and returns it.
+        /// Waits up to ten seconds for a printed line that contains the text.
         /// </summary>
-        public string Esperar(string texto)
+        public void Esperar(string texto)
         {
             for (int i = 0; i < 100; i++)
             {
                 lock (lineas)
                 {
-                    string linea = lineas.FirstOrDefault(l => l.Contains(texto));
-                    if (linea != null)
-                        return linea;
+                    if (lineas.Any(l => l.Contains(texto)))
+                        return;
                 }
                 Thread.Sleep(100);
             }

@@ -16,14 +16,14 @@ namespace AppServer
 
         static void Main(string[] args)
         {
+            string direccion = "net.tcp://" + args[0] + ":" + args[1] + "/IKNmDhodoWCF";
             ServiceHost host = new ServiceHost(typeof(Servidor));
-            host.AddServiceEndpoint(typeof(IKNmDhodoWCF), new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + args[0] + ":" + args[1] + "/IKNmDhodoWCF");
+            host.AddServiceEndpoint(typeof(IKNmDhodoWCF), new NetTcpBinding(SecurityMode.None), direccion);
             host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             // Mono stops accepting sessions at the lower of these two; its defaults let fewer than ten in.
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 100, MaxConcurrentCalls = 100 });
             host.Open();
-            Console.WriteLine("Escuchando en net.tcp://" + args[0] + ":" + args[1] + "/IKNmDhodoWCF");
+            Console.WriteLine("Escuchando en " + direccion);
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
 
