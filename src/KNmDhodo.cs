@@ -105,14 +105,10 @@ namespace KNmDhodoBD
                 return retVal != null ? retVal : System.DBNull.Value;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-
-                InicializaServer();
-
-                retVal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                return retVal != null ? retVal : System.DBNull.Value;
+                // Not retried: the server may already have applied the delta.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -587,8 +583,8 @@ namespace KNmDhodoBD
         }
 
         /// <summary>
-        /// Retried once after a reconnect on a communication or timeout error. The statement may
-        /// therefore run twice if the first attempt reached the server before the failure.
+        /// Retried once after a reconnect on a communication error. A timeout is not retried,
+        /// since the statement may already have run on the server.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -622,18 +618,9 @@ namespace KNmDhodoBD
 
                 return retVal;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-
-                object[] pDataIN_A = (object[])pDataIN;
-                object[] pDataOUT_A;
-
-                int retVal = com.EjecutarSQL(pDataIN_A, out pDataOUT_A, out pStError);
-
-                pDataOUT = pDataOUT_A;
-
-                return retVal;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

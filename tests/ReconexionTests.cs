@@ -72,10 +72,11 @@ namespace KNmDhodoBD.Tests
         }
 
         [Fact]
-        public void TrasUnTimeoutSoloReintentanAS_GetRecordsAS_ApplyUpdatesYEjecutarSQL()
+        public void TrasUnTimeoutSoloReintentaAS_GetRecords()
         {
-            // Mono reports a session lost with the server as a TimeoutException.
-            PerderLaSesion(false, "AS_GetRecords", "AS_ApplyUpdates", "EjecutarSQL");
+            // Mono reports a session lost with the server as a TimeoutException. AS_ApplyUpdates
+            // and EjecutarSQL may already have run, so they give the inactivity message.
+            PerderLaSesion(false, "AS_GetRecords");
         }
 
         [Fact]
