@@ -55,9 +55,9 @@ namespace KNmDhodoBD
             Set_Appserver(g_valueA, g_valueB);
 
             // Relogin replays the last input that went through ProgramLogin, so a login must have
-            // run on this instance before reconnect can work. A return of 1 is taken as failure
-            // and turned into a COMException; a communication or timeout failure during relogin
-            // returns 0, so it passes here and the retry that follows hits the dead endpoint.
+            // run on this instance before reconnect can work. A return of 1, which a communication
+            // or timeout failure during relogin also gives, is taken as failure and turned into a
+            // COMException.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -339,7 +339,7 @@ namespace KNmDhodoBD
 
         /// <summary>
         /// Returns the service result code; InicializaServer treats 1 as failure. On a
-        /// communication or timeout error this returns 0 with the error text in p_txtError and
+        /// communication or timeout error this returns 1 with the error text in p_txtError and
         /// p_data_out set to 0, rather than throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -370,14 +370,14 @@ namespace KNmDhodoBD
 
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
 
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
 
             }
             catch (Exception e)

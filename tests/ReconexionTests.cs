@@ -80,7 +80,7 @@ namespace KNmDhodoBD.Tests
         }
 
         [Fact]
-        public void ProgramLoginDevuelveCeroYElErrorSiElServidorNoResponde()
+        public void ProgramLoginDevuelveUnoYElErrorSiElServidorNoResponde()
         {
             using (ServidorDePrueba servidor = new ServidorDePrueba())
             {
@@ -88,7 +88,7 @@ namespace KNmDhodoBD.Tests
                 servidor.Detener();
                 object datos;
                 string error;
-                Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
+                Assert.Equal(1, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
                 Assert.Equal(0, datos);
                 Assert.NotEmpty(error);
                 // Dispose stops the server, so it must be running again.
