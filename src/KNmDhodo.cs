@@ -68,8 +68,9 @@ namespace KNmDhodoBD
             g_valueA = valueA;
             g_valueB = valueB;
             // The endpoint values are kept so InicializaServer can build a fresh channel after a
-            // fault. The old channel is replaced without being closed or aborted, and Dispose only
-            // sees the newest one.
+            // fault. The old channel is aborted, since after a fault Close would throw or wait.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmDhodoWCF>(valueA, valueB).Channel;
         }
 
