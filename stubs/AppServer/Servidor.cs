@@ -2,8 +2,11 @@
 // IKNmDhodoWCF over net.tcp, one instance per session, prints a line for each call and answers
 // from what the call sends. Usage: AppServer.exe HOST PORT
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using KNmDhodoBD.ServiceReference;
 
@@ -23,8 +26,25 @@ namespace AppServer
             // Mono stops accepting sessions at the lower of these two; its defaults let fewer than ten in.
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 100, MaxConcurrentCalls = 100 });
             host.Open();
+            // Mono's net.tcp listener compares each new connection with the sessions it has
+            // accepted; when one of them is closing that throws, and the new connection is dropped
+            // while its client waits for ever. The listener here keeps no such list.
+            BindingFlags privado = BindingFlags.NonPublic | BindingFlags.Instance;
+            object escucha = host.ChannelDispatchers[0].Listener;
+            escucha = escucha.GetType().GetField("inner_listener", privado).GetValue(escucha);
+            escucha.GetType().GetField("accepted_channels", privado).SetValue(escucha, new SinSesiones());
             Console.WriteLine("Escuchando en " + direccion);
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// A list of accepted sessions that keeps none.
+        /// </summary>
+        class SinSesiones : SynchronizedCollection<IDuplexSessionChannel>
+        {
+            protected override void InsertItem(int index, IDuplexSessionChannel item)
+            {
+            }
         }
 
         /// <summary>
