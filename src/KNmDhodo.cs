@@ -40,7 +40,6 @@ namespace KNmDhodoBD
 
 
         public KNmDhodo()
-            : base()
         {
 
         }
@@ -118,9 +117,6 @@ namespace KNmDhodoBD
 
         }
 
-        #endregion
-
-        #region IAppServer Members
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
             object value;
