@@ -388,7 +388,7 @@ namespace KNmDhodoBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            int retVal = 0;
+            int retVal;
             object[] pDataIN_A;
             object[] pDataOUT_A;
 
@@ -526,9 +526,7 @@ namespace KNmDhodoBD
             {
                 object[] pDataIN_A = (object[])pDataIN;
 
-                int retVal = com.GenerarRMT(pDataIN_A);
-
-                return retVal;
+                return com.GenerarRMT(pDataIN_A);
             }
             catch (FaultException e)
             {
